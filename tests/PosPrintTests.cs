@@ -30,10 +30,10 @@ public class PosPrintTests : IDisposable
 	[Fact]
 	public void PrintsEachCrlfLineWithTagsEscaped()
 	{
-		File.WriteAllText(m_Order, "<center>Shop<b>\r\n<x>Tea<u>\r\n<right><normal><wide>Total<cut>");
+		File.WriteAllText(m_Order, "<center>Shop<b>\r\n<x>Tea<u>\r\n<right><normal><wide>Total<cut>\r\n");
 		string console = run(m_Paper, m_Order);
 		Assert.Contains("<center>Shop<b>\n<x>Tea<u>\n<right><normal><wide>Total<cut>\n", console.Replace("\r\n", "\n"));
-		Assert.Equal("\x1b|cAShop\x1b|bC\n<x>Tea\x1b|uC\n\x1b|rA\x1b|N\x1b|2CTotal\x1b|fP\n", File.ReadAllText(m_Paper));
+		Assert.Equal("\x1b|cAShop\x1b|bC\n<x>Tea\x1b|uC\n\x1b|rA\x1b|N\x1b|2CTotal\x1b|fP\n\n", File.ReadAllText(m_Paper));
 	}
 
 	[Fact]

@@ -98,8 +98,10 @@ namespace PosPrint
 				}
 				finally {
 					// Close runs even when disabling or releasing fails, so the device is not left
-					// open.
-					m_Printer.Close();
+					// open; a device whose Open failed is not open and has nothing to close.
+					if (m_Printer.State != ControlState.Closed) {
+						m_Printer.Close();
+					}
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft POS for .NET, which needs Windows and a device's service object: only the
-// members PosPrint calls. Its one printer's paper is the file named by the printer's logical name.
+// members PosPrint calls. Its one printer's paper is the file named by the printer's logical name;
+// it opens only when that file's folder exists.
 using System;
 using System.IO;
 using System.Text;
@@ -8,6 +9,7 @@ namespace Microsoft.PointOfService
 {
 	public enum DeviceType { PosPrinter }
 	public enum PrinterStation { Receipt }
+	public enum ControlState { Closed, Idle }
 
 	public class DeviceInfo
 	{
@@ -45,9 +47,20 @@ namespace Microsoft.PointOfService
 			m_Paper = paper;
 		}
 		public bool DeviceEnabled { get; set; }
+		public ControlState State { get; private set; }
 
-		public void Open() { }
-		public void Close() { }
+		public void Open()
+		{
+			if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(m_Paper))))
+				throw new PosControlException("cannot open " + m_Paper, null);
+			State = ControlState.Idle;
+		}
+		public void Close()
+		{
+			if (State == ControlState.Closed)
+				throw new PosControlException("device is not open", null);
+			State = ControlState.Closed;
+		}
 		public void Claim(int timeout)
 		{
 			try {

@@ -52,5 +52,8 @@ public class PosPrintTests : IDisposable
 		Assert.Contains("cannot open printer, failed", console);
 		Assert.Contains("error in printing", console);
 		Assert.Equal("", File.ReadAllText(m_Paper));
+		console = run(Path.Combine(m_Paper + ".dir", "paper"), m_Order);
+		Assert.Contains("cannot open printer, failed", console);
+		Assert.Contains("error in printing", console);
 	}
 }

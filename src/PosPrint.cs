@@ -13,8 +13,7 @@ namespace PosPrint
 		{
 
 			open_Printer("PosPrinter");
-			string out1 = "dsadas";
-			m_Printer.PrintNormal(PrinterStation.Receipt, out1);
+			m_Printer.PrintNormal(PrinterStation.Receipt, "dsadas");
 			m_Printer.PrintBitmap(PrinterStation.Receipt, "logo.bmp", -11, -2);
 			m_Printer.PrintBitmap(PrinterStation.Receipt, "logo.bmp", 200, -1);
 			m_Printer.PrintNormal(PrinterStation.Receipt, "result\x1b|fP");
@@ -133,8 +132,7 @@ namespace PosPrint
 		}
 		static DirectIOData directio(int idata, byte[] bytes)
 		{
-			DirectIOData io = m_Printer.DirectIO(100, idata, bytes);
-			return io;
+			return m_Printer.DirectIO(100, idata, bytes);
 		}
 	}
 }

@@ -36,11 +36,11 @@ namespace PosPrint
 				// Only CRLF breaks lines, so a file saved with bare LF line endings prints as one
 				// line with its LF characters left inside.
 				string[] lines = data.Split(new string[] { "\r\n" }, StringSplitOptions.None);
-				foreach (string b in lines) {
-					puts(b);
+				foreach (string line in lines) {
+					puts(line);
 					// Tags are expanded per line and each line ends with a newline; an empty last
 					// element after a final CRLF adds one blank line.
-					m_Printer.PrintNormal(PrinterStation.Receipt, escape(b)+"\n");
+					m_Printer.PrintNormal(PrinterStation.Receipt, escape(line)+"\n");
 				}
 			}
 			catch (Exception e) {

@@ -43,7 +43,7 @@ public class PosPrintTests : IDisposable
 	}
 
 	[Fact]
-	public void PrinterInUseIsReportedAndNothingPrinted()
+	public void UnavailablePrinterIsReportedAndNothingPrinted()
 	{
 		File.WriteAllText(m_Order, "Tea");
 		string console;
